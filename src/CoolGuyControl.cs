@@ -55,7 +55,7 @@ public class CoolGuyControl : MonoBehaviour
     [HideInInspector]
     public bool isRunning;
 
-    bool isJumping;
+    public bool isJumping;
 
     [Header("Player Camera")]
     public Transform aimPoint;

@@ -27,7 +27,7 @@ public class FollowPlayerHead : MonoBehaviour {
             player.GetComponent<PlayerGun>().weaponCam = GetComponent<Camera>();
             tpsCam.enabled = false;
             tpsAudioListener.enabled = false;
-            player.GetComponent<PlayerGun>().blur = GetComponent<Blur>();
+            player.GetComponent<PlayerGun>().blur = GetComponent<BoxBlur>();
             // Bloom stays on only when BloomFX is saved as 1; a missing key also turns it off.
             if (PlayerPrefs.HasKey("BloomFX"))
             {
@@ -58,7 +58,7 @@ public class FollowPlayerHead : MonoBehaviour {
         {
             tpsCam.enabled = true;
             tpsAudioListener.enabled = true;
-            player.GetComponent<PlayerGun>().blur = tpsCam.GetComponent<Blur>();
+            player.GetComponent<PlayerGun>().blur = tpsCam.GetComponent<BoxBlur>();
         }
 
     }

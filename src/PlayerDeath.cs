@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 public class PlayerDeath : MonoBehaviour {
 
     UnityStandardAssets.ImageEffects.Grayscale grayScale;
-    Blur blur;
+    BoxBlur blur;
 	public AudioSource sound;
 	public GUITexture wasted;
 	public GUITexture vigg;
@@ -29,7 +29,7 @@ public class PlayerDeath : MonoBehaviour {
         // Resets the time scale, which the death sequence leaves at 0.1 when it reloads the scene.
         Time.timeScale = 1;
         grayScale = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Grayscale>();
-        blur = Camera.main.GetComponent<Blur>();
+        blur = Camera.main.GetComponent<BoxBlur>();
 
         // Skin materials are shared assets, so their textures are restored here; each index needs
         // a matching entry in normalTextures.

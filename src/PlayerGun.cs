@@ -48,7 +48,7 @@ public class PlayerGun : MonoBehaviour
 	public GUITexture vignette;
     public GUITexture green;
 
-    public Blur blur;
+    public BoxBlur blur;
 
 	[Header("Weapons Animator")]
 	public Animator[] _weaponsAnim;
@@ -69,7 +69,7 @@ public class PlayerGun : MonoBehaviour
         weapon = 4;
         _anim = GetComponent<Animator>();
 		playerDeath = GetComponent<PlayerDeath>();
-        blur = Camera.main.GetComponent<Blur>();
+        blur = Camera.main.GetComponent<BoxBlur>();
         ability = GetComponent<PlayerSpecialAbility>();
         weaponCam = Camera.main;
         Listeners();
@@ -317,7 +317,7 @@ public class PlayerGun : MonoBehaviour
             showWheel = true;
             wheelFx.Play();
             blur.enabled = true;
-            blur.iterations = 1;         
+            blur.Iterations = 1;         
             green.enabled = true;
             vignette.enabled = true;
             // The special ability sets its own time scale, so the wheel leaves it alone while the
@@ -331,7 +331,7 @@ public class PlayerGun : MonoBehaviour
         {
             showWheel = false;
             blur.enabled = false;
-            blur.iterations = 0;
+            blur.Iterations = 0;
             green.enabled = false;
             vignette.enabled = false;
             if (ability.active == false)

@@ -7,7 +7,7 @@ using CnControls;
 /// Drives the player with the CharacterController while in control and hands the body to the
 /// ragdoll when control is lost; GetUp returns control after a timed delay.
 /// </summary>
-public class TrevorFullRagdoll_Backup : MonoBehaviour {
+public class TrevorFullRagdoll : MonoBehaviour {
 
 	public bool keyboard;
 	
@@ -43,7 +43,7 @@ public class TrevorFullRagdoll_Backup : MonoBehaviour {
 	public bool isStanding = true;
 	public RagdollStability ragdollStability;
 	public RagdollGuide ragdollGuide;
-	public CopyBodyRotation bodyRot;		
+	public FollowTransform bodyRot;		
 	bool punching;
 	public bool getUpFromBelly;
 	bool getUp;
