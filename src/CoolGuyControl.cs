@@ -176,6 +176,8 @@ public class CoolGuyControl : MonoBehaviour
 
         _anim.SetLayerWeight(1, runWieght);
 
+        LoseControl();
+
         if (controlable)
         {
             // While controllable, layer 10 ignores itself; the collision comes back once control

@@ -60,13 +60,13 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Moves by motion and stops on the top of a solid collider below.</summary>
+        /// <summary>Moves by motion and stops on the top of a solid collider below its centre.</summary>
         public void Move(Vector3 motion)
         {
             if (!Usable) return;
             Vector3 start = transform.position, end = start + motion;
             GetBounds(out var min, out var max);
-            float bottom = min.y, newBottom = min.y + motion.y, landOn = float.NegativeInfinity;
+            float newBottom = min.y + motion.y, landOn = float.NegativeInfinity;
             isGrounded = false;
             if (motion.y <= 0)
                 foreach (var other in Physics.Solid())
@@ -74,7 +74,7 @@ namespace UnityEngine
                     if (other == this || other.transform.root == transform.root || Physics.GetIgnoreLayerCollision(other.gameObject.layer, gameObject.layer)) continue;
                     other.GetBounds(out var omin, out var omax);
                     bool over = min.x + motion.x < omax.x && max.x + motion.x > omin.x && min.z + motion.z < omax.z && max.z + motion.z > omin.z;
-                    if (over && bottom >= omax.y - 0.05f && newBottom <= omax.y) landOn = Math.Max(landOn, omax.y);
+                    if (over && (min.y + max.y) / 2 >= omax.y && newBottom <= omax.y) landOn = Math.Max(landOn, omax.y);
                 }
             if (!float.IsNegativeInfinity(landOn)) { end.y += landOn - newBottom; isGrounded = true; }
             transform.position = end;
