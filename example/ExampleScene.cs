@@ -114,7 +114,9 @@ public class ExampleScene
             gun._weaponsAnim[i] = gun.meshes[i].AddComponent<Animator>();
             var muzzle = Make("Muzzle" + i, gun.meshes[i].transform, new Vector3(0, 0, 0.2f));
             gun.muzzleRenderer[i] = muzzle.AddComponent<Renderer>();
+            gun.muzzleRenderer[i].enabled = false;
             gun.muzzleLight[i] = muzzle.AddComponent<Light>();
+            gun.muzzleLight[i].enabled = false;
             gun.shellPos[i] = Make("ShellPos" + i, gun.meshes[i].transform).transform;
         }
         gun.wallImpact = Prefab("WallImpact");
@@ -151,19 +153,19 @@ public class ExampleScene
 
         // In front of the player: a glass pane, and behind it an NPC, both tall enough to stand in
         // the line of fire of the camera that looks up over the player's shoulder.
-        s.Glass = Make("GlassCollider", null, new Vector3(0, 10, 8));
+        s.Glass = Make("GlassCollider", null, new Vector3(0, 25, 8));
         var glass = s.Glass.AddComponent<GlassGlobal>();
         glass.meshFilter = s.Glass.AddComponent<MeshFilter>();
         glass.meshFilter.mesh = new Mesh { name = "Glass" };
         glass.replacedGlass = new Mesh { name = "BrokenGlass" };
-        Box(s.Glass, new Vector3(20, 20, 0.1f));
+        Box(s.Glass, new Vector3(30, 50, 0.1f));
 
         s.Npc = Make("NPC", null, new Vector3(0, 0, 14), "NPC");
         s.Npc.AddComponent<Animator>();
         s.NpcScript = s.Npc.AddComponent<AztecaNPC>();
-        var bone = Make("mixamorig:Hips", s.Npc.transform, new Vector3(0, 15, 0));
+        var bone = Make("mixamorig:Hips", s.Npc.transform, new Vector3(0, 40, 0));
         bone.AddComponent<Rigidbody>().isKinematic = true;
-        Box(bone, new Vector3(20, 30, 1));
+        Box(bone, new Vector3(30, 80, 1));
 
         foreach (var root in new[] { ground, s.Player, s.Hips, s.Rig, canvas, gun.wallImpact, gun.sparkImpact, gun.glassImpact,
             gun.bulletHole, gun.bloodHole, gun.bloodImpact, gun.bulletShell, s.Glass, s.Npc })

@@ -40,3 +40,9 @@ public abstract class WorldTest
     protected static void Frames(int n) { for (int i = 0; i < n; i++) World.Step(); }
     protected static void Seconds(float s) => World.Run(s);
 }
+
+public static class Find
+{
+    public static GameObject[] Named(string name) => System.Linq.Enumerable.ToArray(
+        System.Linq.Enumerable.Where(World.objects, g => g.name == name));
+}

@@ -6,6 +6,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+
+// The tests look up objects by name through the world's own list.
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace UnityEngine
 {
