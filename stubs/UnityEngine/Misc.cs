@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time => (float)World.time;
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -45,7 +44,7 @@ namespace UnityEngine
         public static Touch[] touches => touchList;
 
         internal static void EndFrame() =>
-            previous = new Dictionary<string, float>(values.Where(p => p.Value != 0).ToDictionary(p => p.Key, p => p.Value), StringComparer.OrdinalIgnoreCase);
+            previous = values.Where(p => p.Value != 0).ToDictionary(p => p.Key, p => p.Value, StringComparer.OrdinalIgnoreCase);
         internal static void Clear() { values.Clear(); previous.Clear(); touchList = new Touch[0]; }
     }
 

@@ -42,7 +42,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -204,7 +203,6 @@ namespace UnityEngine
                 ls = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
             }
         }
-        public void SetParent(Transform p) => parent = p;
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public Transform root => _parent == null ? this : _parent.root;

@@ -147,7 +147,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 
         // Layer -1 (any layer) is layer 0 here.
         public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0) =>

@@ -44,7 +44,6 @@ namespace UnityEngine
         {
             frame++;
             float scaled = dt * Time.timeScale;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = scaled;
             time += scaled;
 
@@ -89,7 +88,7 @@ namespace UnityEngine
             pendingScene = null;
             SceneManagement.SceneManager.active = new SceneManagement.Scene("Scene0", 0);
             frame = 0; time = 0; fixedAccum = 0;
-            Time.timeScale = 1; Time.deltaTime = 0; Time.unscaledDeltaTime = 0;
+            Time.timeScale = 1; Time.deltaTime = 0;
             Input.Clear(); Physics.Clear(); PlayerPrefs.DeleteAll(); Screen.Reset();
             Application.isMobilePlatform = false;
             Errors.Clear(); Selected = null; HasQuit = false; LiveTemporaries = 0;
