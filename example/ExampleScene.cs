@@ -33,6 +33,14 @@ public class ExampleScene
         return box;
     }
 
+    // An overlay that its script switches on when it is needed; the scene's Inspector leaves it off.
+    static GUITexture Overlay(string name, Transform parent)
+    {
+        var overlay = Make(name, parent).AddComponent<GUITexture>();
+        overlay.enabled = false;
+        return overlay;
+    }
+
     static T[] Many<T>(int count, string name, Transform parent) where T : Component
     {
         var items = new T[count];
@@ -128,8 +136,8 @@ public class ExampleScene
         gun.bulletShell = Prefab("BulletShell", true);
         gun.bulletShell.GetComponent<Rigidbody>().isKinematic = false;
         gun.crossHair = Make("CrossHair", canvas.transform).AddComponent<GUITexture>();
-        gun.vignette = Make("Vignette", canvas.transform).AddComponent<GUITexture>();
-        gun.green = Make("Green", canvas.transform).AddComponent<GUITexture>();
+        gun.vignette = Overlay("Vignette", canvas.transform);
+        gun.green = Overlay("Green", canvas.transform);
 
         var health = s.Player.AddComponent<PlayerHealth>();
         health.healthBar = Make("HealthBar", canvas.transform).AddComponent<Slider>();
@@ -142,10 +150,10 @@ public class ExampleScene
 
         s.Death = s.Player.AddComponent<PlayerDeath>();
         s.Death.sound = Make("DeathSound", s.Player.transform).AddComponent<AudioSource>();
-        s.Death.wasted = Make("Wasted", canvas.transform).AddComponent<GUITexture>();
-        s.Death.vigg = Make("DeathVignette", canvas.transform).AddComponent<GUITexture>();
-        s.Death.vigg1 = Make("DeathVignette1", canvas.transform).AddComponent<GUITexture>();
-        s.Death.green = Make("DeathGreen", canvas.transform).AddComponent<GUITexture>();
+        s.Death.wasted = Overlay("Wasted", canvas.transform);
+        s.Death.vigg = Overlay("DeathVignette", canvas.transform);
+        s.Death.vigg1 = Overlay("DeathVignette1", canvas.transform);
+        s.Death.green = Overlay("DeathGreen", canvas.transform);
         s.Death.skinMaterials = new[] { new Material(new Shader("Standard")) { name = "Skin" } };
         s.Death.normalTextures = new[] { new Texture2D(1, 1) { name = "Skin" } };
         s.Death.bloodyTextures = new[] { new Texture2D(1, 1) { name = "SkinBloody" } };

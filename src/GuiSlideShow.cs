@@ -36,10 +36,11 @@ public class GuiSlideShow : MonoBehaviour {
 
 	private void SlideShow(){
 		this.currentBackground++;
-		// The index cycles 0 to Length-1, then -1; the first slide fades in at once, and the first
-		// switch comes after slideTime.
+		// The index cycles 0 to Length-1, then -1, while the last slide fades out; the first slide
+		// fades in at once, and the first switch comes after slideTime.
 		if (currentBackground == this.backgrounds.Length) {
 			this.currentBackground = -1;
+			this.lastBackground = this.backgrounds.Length - 1;
 		} 
 		if (currentBackground == 0) {
 			// On returning to the first slide, nothing is faded out.

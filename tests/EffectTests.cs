@@ -141,5 +141,10 @@ public class EffectTests : WorldTest
         Assert.Equal(new[] { 0f, 1f, 0.5f }, slides.Select(s => Mathf.Round(s.color.a * 10) / 10));
         Seconds(5);
         Assert.Equal(new[] { 0f, 0f, 1f }, slides.Select(s => Mathf.Round(s.color.a * 10) / 10));
+        // The step after the last slide: it fades out while none fades in; then slide 0 again.
+        Seconds(5.5f);
+        Assert.Equal(new[] { 0f, 0f, 0f }, slides.Select(s => Mathf.Round(s.color.a * 10) / 10));
+        Seconds(5);
+        Assert.Equal(new[] { 1f, 0f, 0f }, slides.Select(s => Mathf.Round(s.color.a * 10) / 10));
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +20,29 @@ public class ExampleTests : WorldTest
 
         string status = scene.Status();
         Assert.Contains("aiming=True weapon=0", status);
-        Assert.Empty(World.Errors);
+    }
+
+    [Fact]
+    public void AWheelLineNamingNoButtonIsToldAndPlayed()
+    {
+        TextReader input = Console.In;
+        TextWriter output = Console.Out, error = Console.Error;
+        var status = new StringWriter();
+        var notes = new StringWriter();
+        try
+        {
+            Console.SetIn(new StringReader("wheel 9\nwheel x\nVertical\n"));
+            Console.SetOut(status);
+            Console.SetError(notes);
+            Program.Main();
+        }
+        finally
+        {
+            Console.SetIn(input);
+            Console.SetOut(output);
+            Console.SetError(error);
+        }
+        Assert.Equal(3, status.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
+        Assert.Equal(2, notes.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
     }
 }

@@ -7,10 +7,13 @@ using Xunit;
 
 /// <summary>
 /// Each test starts from an empty world, builds objects the way a scene loads them and steps frames.
+/// It fails when the scripts logged an exception; a test that provokes one checks and clears it.
 /// </summary>
-public abstract class WorldTest
+public abstract class WorldTest : IDisposable
 {
     protected WorldTest() => World.Reset();
+
+    public void Dispose() => Assert.Empty(World.Errors);
 
     /// <summary>A new object under parent (or an inactive root, switched on by Start).</summary>
     protected static GameObject Make(string name, Transform parent = null, Vector3 position = default, string tag = "Untagged") =>

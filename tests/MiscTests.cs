@@ -66,14 +66,16 @@ public class MiscTests : WorldTest
         Assert.True(World.HasQuit);
     }
 
-    static CheckNet Check(string proxy)
+    // Starts from the opposite of what is expected and waits until the request has changed it, or
+    // a bound of about five seconds.
+    static CheckNet Check(string proxy, bool expected)
     {
         HttpClient.DefaultProxy = new WebProxy(proxy);
-        CheckNet.online = false;
+        CheckNet.online = !expected;
         var g = Make("Net");
         var net = g.AddComponent<CheckNet>();
         Start(g);
-        for (int i = 0; i < 500 && net.stat == "Offline" && World.Errors.Count == 0; i++)
+        for (int i = 0; i < 500 && CheckNet.online != expected; i++)
         {
             Frames(1);
             Thread.Sleep(10);
@@ -103,11 +105,11 @@ public class MiscTests : WorldTest
         });
         try
         {
-            var offline = Check("http://127.0.0.1:" + closedPort);
+            var offline = Check("http://127.0.0.1:" + closedPort, false);
             Assert.Equal("Offline", offline.stat);
             Assert.False(CheckNet.online);
             World.Reset();
-            var online = Check("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+            var online = Check("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port, true);
             Assert.Equal("Online", online.stat);
             Assert.True(CheckNet.online);
         }

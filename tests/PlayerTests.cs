@@ -240,7 +240,6 @@ public class PlayerTests : WorldTest
         World.Hold("Vertical");
         Seconds(2);
         Assert.True(s.Control.loseControl);
-        Assert.Empty(World.Errors);
     }
 
     [Fact]
@@ -319,6 +318,7 @@ public class PlayerTests : WorldTest
         skin.mainTexture = s.Death.bloodyTextures[0];
         Frames(1);
         Assert.Equal(s.Death.normalTextures[0], skin.mainTexture);
+        Assert.False(s.Death.wasted.enabled || s.Death.vigg.enabled || s.Death.vigg1.enabled);
 
         s.Death.GetKilled();
         Assert.Equal(0.1f, Time.timeScale);

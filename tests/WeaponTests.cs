@@ -8,7 +8,8 @@ public class WeaponTests : WorldTest
     static ExampleScene Aimed()
     {
         var s = ExampleScene.Build();
-        Frames(1);
+        // Once PlayerGun's HideMeshes invoke has run.
+        Seconds(0.1f);
         s.Gun.wheelButtons[0].onClick.Invoke();
         World.Hold("E");
         Frames(1);
@@ -68,7 +69,7 @@ public class WeaponTests : WorldTest
     {
         var s = Aimed();
         Shoot();
-        Assert.True(s.Gun.muzzleRenderer[0].enabled && s.Gun.gunSound.isPlaying);
+        Assert.True(s.Gun.meshes[0].activeSelf && s.Gun.muzzleRenderer[0].enabled && s.Gun.gunSound.isPlaying);
         Assert.Single(Find.Named("BulletShell(Clone)"));
         Assert.False(s.Glass.GetComponent<BoxCollider>().enabled);
         Assert.False(s.Gun.canShoot);
@@ -146,7 +147,6 @@ public class WeaponTests : WorldTest
         bare.SetActive(false);
         Seconds(0.5f);
         Shoot();
-        Assert.Empty(World.Errors);
         Assert.True(s.Glass.GetComponent<BoxCollider>().enabled);
     }
 
@@ -173,7 +173,9 @@ public class WeaponTests : WorldTest
         hand = palm;
         var bag = Make("Holster", g.transform, new Vector3(0.2f, 1, 0)).transform;
         var shootCam = Make("ShootCam", g.transform, new Vector3(0, 1, 0)).transform;
-        Make("CamAnim", shootCam).AddComponent<CamAnim>();
+        var shaker = Make("CamAnim", shootCam);
+        shaker.AddComponent<Animator>();
+        shaker.AddComponent<CamAnim>();
         var shell = Make("Shell", null, new Vector3(0, -1000, 0));
         var gun = Add<GunControl>(g, c =>
         {

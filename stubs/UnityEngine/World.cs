@@ -1,6 +1,6 @@
 // Host side of the engine stand-in: the frame loop that plays the engine's part (messages, coroutines,
 // Invoke, physics steps, image effects, destroys, scene loads) and the few host-side calls that the
-// example and the tests use (shared/STAND-IN.md, "Host-side calls"). Not part of the engine's API.
+// example and the tests use (the README, "What stubs/ holds"). Not part of the engine's API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
