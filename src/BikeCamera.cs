@@ -28,6 +28,22 @@ public class BikeCamera : MonoBehaviour
 
     void LateUpdate()
     {
+        // Drags are per-frame deltas, so they are added once a frame, here, not per physics step.
+        if (Application.isMobilePlatform)
+        {
+            foreach (Touch t in Input.touches)
+            {
+                // Only touches on the right half of the screen orbit the camera, at 2 degrees per
+                // pixel dragged.
+                if (t.position.x < (Screen.width / 2)) continue;
+                if (t.position.x > (Screen.width / 2))
+                {
+                    targetHeight += t.deltaPosition.x * 2f;
+                }
+            }
+        }
+        else
+            targetHeight += Input.GetAxis("Mouse X") * 3f;
         // Calculate the current rotation angles
         float wantedRotationAngle = rotationVector.y + targetHeight;
         float wantedHeight = bike.position.y + height;
@@ -76,21 +92,6 @@ public class BikeCamera : MonoBehaviour
         float acc = bike.root.GetComponent<Rigidbody>().velocity.magnitude;
         // At 20 m/s with zoom 0.5 the field of view is 60 + 10 = 70.
         camerai.GetComponent<Camera>().fieldOfView = DefaultFOV + acc * zoom;
-        if (Application.isMobilePlatform)
-        {
-            foreach (Touch t in Input.touches)
-            {
-                // Only touches on the right half of the screen orbit the camera, at 2 degrees per
-                // pixel dragged.
-                if (t.position.x < (Screen.width / 2)) continue;
-                if (t.position.x > (Screen.width / 2))
-                {
-                    targetHeight += t.deltaPosition.x * 2f;
-                }
-            }
-        }
-        else
-            targetHeight += Input.GetAxis("Mouse X") * 3f;
         // The controller stick is read on every platform, in addition to touch or mouse.
         targetHeight += Input.GetAxis("Ps4_RH") * 3f;
         if (localVelocity.z > 5)

@@ -54,8 +54,8 @@ public class CellPhoneIntract : MonoBehaviour
 
     public void OpenContacts()
     {
-        // Contacts stay closed while digits are typed on the dial pad.
-        if (dialIndex > 0)
+        // Contacts stay closed while digits are typed on the dial pad; other menus open them.
+        if (onDial && dialIndex > 0)
             return;
         onHome = false;
         onContacts = true;

@@ -119,10 +119,10 @@ public class CoolGuyCam : MonoBehaviour
         }
 
         // Above a speed of 3.2 the orbit drifts at 25 degrees per second towards the target's yaw
-        // minus 35.5.
+        // minus 35.5, the short way round.
         if(playerControl.currentSpeed > 3.2f)
         {
-            if (target.eulerAngles.y - 35.5f < rotateAround)
+            if (Mathf.DeltaAngle(rotateAround, target.eulerAngles.y - 35.5f) < 0)
                 velX -= 25 * Time.deltaTime;
             else
                 velX += 25 * Time.deltaTime;

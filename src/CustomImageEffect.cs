@@ -4,9 +4,11 @@ using UnityEngine;
 public class CustomImageEffect : MonoBehaviour {
 public Material EffectMaterial;
 void OnRenderImage (RenderTexture src, RenderTexture dst) {
-// Without a material, nothing is written to dst this frame.
+// Without a material, the frame is passed through unchanged.
 if (EffectMaterial != null){
 Graphics.Blit (src, dst, EffectMaterial);
+} else {
+Graphics.Blit (src, dst);
 }
 }
 }

@@ -58,7 +58,8 @@ public class FollowPlayerHead : MonoBehaviour {
         {
             tpsCam.enabled = true;
             tpsAudioListener.enabled = true;
-            player.GetComponent<PlayerGun>().blur = tpsCam.GetComponent<BoxBlur>();
+            if (player != null)
+                player.GetComponent<PlayerGun>().blur = tpsCam.GetComponent<BoxBlur>();
         }
 
     }

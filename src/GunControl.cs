@@ -54,10 +54,14 @@ public class GunControl : MonoBehaviour {
 	
 	/// <summary>
 	/// Clearing the static aim flag here keeps the cursor from staying up after the gun object is
-	/// switched off.
+	/// switched off. Switching the object off also stops the shot, reload and pull-out coroutines,
+	/// so the flags they would have restored are restored here.
 	/// </summary>
 	void OnDisable () {
 		isAiming = false;
+		canShoot = true;
+		isReloading = false;
+		pulledOut = false;
 	}
 	
 	void Start (){
@@ -231,9 +235,7 @@ public class GunControl : MonoBehaviour {
     	pulledOut =  true;
     	yield return new WaitForSeconds(.5f);
     	pistol.parent = pistolHand;
-    	// An all-zero quaternion is not a valid rotation, so Unity's handling of it decides what
-    	// orientation the pistol gets.
-    	pistol.localRotation =  new Quaternion(0, 0, 0, 0);
+    	pistol.localRotation =  Quaternion.identity;
     	pistol.localPosition = new Vector3(0,0,0);
     	pistol.localScale = new Vector3(1,1,1);
     	// pulledOut stays true for 2 s after the move, which blocks a repeat pull-out during that
@@ -249,7 +251,7 @@ public class GunControl : MonoBehaviour {
     	_anim.CrossFade("pistol_aim0", .2f);
     	yield return new WaitForSeconds(.5f);
     	pistol.parent = pistolBag;
-    	pistol.localRotation =  new Quaternion(0, 0, 0, 0);
+    	pistol.localRotation =  Quaternion.identity;
     	pistol.localPosition = new Vector3(0,0,0);
     	pistol.localScale = new Vector3(1,1,1);
     	yield return new WaitForSeconds(2);

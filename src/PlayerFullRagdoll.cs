@@ -25,10 +25,12 @@ public class PlayerFullRagdoll : MonoBehaviour
         {
             runWieght += 1 * Time.deltaTime;
             playerSpeed = 5;
+            isRunning = true;
         }
         else
         {
             playerSpeed = 2;
+            isRunning = false;
             runWieght -= 1 * Time.deltaTime;
         }
 

@@ -26,9 +26,9 @@ public class RagdollScript : MonoBehaviour
         if(Input.GetKeyDown(KeyCode.Space))
         {
             var controller = GetComponent<PlayerControl>();
-            controller.controlable = true;
-            controller.loseControl = false;
-            GetComponent<CharacterController>().enabled = true;
+            controller.controlable = false;
+            controller.loseControl = true;
+            GetComponent<CharacterController>().enabled = false;
             SetKinematic(false);
             GetComponent<Animator>().enabled = false;
         }

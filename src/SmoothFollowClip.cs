@@ -95,9 +95,9 @@ public class SmoothFollowClip : MonoBehaviour
         }
         else
         {
-            // Outside aiming, smooth is scaled by cameraWeight, so following slows as control
-            // fades.
-            smooth = Mathf.Lerp(smooth, 4, 10 * Time.deltaTime) * cameraWeight;
+            // Outside aiming, smooth eases to 4; cameraWeight scales it where it is used, so
+            // following slows as control fades.
+            smooth = Mathf.Lerp(smooth, 4, 10 * Time.deltaTime);
             distAway = Mathf.Lerp(distAway, 1.5f, 5 * Time.deltaTime);
             if(playerControl.GetComponent<PlayerDeath>().died == true)
             {

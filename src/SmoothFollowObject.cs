@@ -16,6 +16,7 @@ public class SmoothFollowObject : MonoBehaviour {
         if(target==null)
         {
             Start();
+            return;
         }
         // Closes damp·dt of the remaining gap each frame.
         transform.position = Vector3.Lerp(transform.position, target.position, damp * Time.deltaTime);

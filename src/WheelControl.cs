@@ -37,7 +37,7 @@ public class WheelControl : MonoBehaviour {
         if (wheelSmoke.isPlaying)
             wheelSmoke.Stop();
 
-        // Negated: a forward slip of -0.5 gives a start speed of 0.5.
-        wheelSmoke.startSpeed = -wheelFwdSlip;
+        // The slip's size: a forward slip of -0.5 or 0.5 gives a start speed of 0.5.
+        wheelSmoke.startSpeed = Mathf.Abs(wheelFwdSlip);
     }
 }

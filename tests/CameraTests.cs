@@ -73,6 +73,13 @@ public class CameraTests : WorldTest
         s.Player.transform.position += new Vector3(0, 0, 5);
         Seconds(2);
         Assert.InRange(Vector3.Distance(cam.transform.position, s.Player.transform.position), 1, 4);
+
+        // The drift takes the short way round to a heading past 0 degrees.
+        s.Player.transform.eulerAngles = new Vector3(0, 270, 0);
+        s.Control.currentSpeed = 5;
+        before = Bearing(cam.transform, s.Player.transform);
+        Seconds(1);
+        Assert.InRange(Delta(before, Bearing(cam.transform, s.Player.transform)), -30, -5);
         s.Control.loseControl = true;
         Seconds(2);
         Assert.True(LooksAt(cam.transform, s.Hips.transform.position));
@@ -147,6 +154,14 @@ public class CameraTests : WorldTest
         body.velocity = new Vector3(0, 0, 10);
         Seconds(3);
         Assert.Equal(-6.4f, cam.transform.position.z, 1);
+
+        // A drag orbits by its per-frame amount whatever the frame rate: 10 frames of 3 degrees.
+        body.velocity = Vector3.zero;
+        World.Hold("Mouse X");
+        for (int i = 0; i < 10; i++) World.Step(1 / 120f);
+        World.ReleaseAll();
+        Seconds(3);
+        Assert.InRange(cam.transform.eulerAngles.y, 29, 31);
     }
 
     [Fact]

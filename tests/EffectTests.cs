@@ -47,14 +47,14 @@ public class EffectTests : WorldTest
     }
 
     [Fact]
-    public void CustomImageEffectBlitsOnlyWithAMaterial()
+    public void CustomImageEffectBlitsWithItsMaterialOrPassesThrough()
     {
         var fx = OnCamera<CustomImageEffect>(out var target);
         Frames(1);
-        Assert.Empty(target.blits);
+        Assert.Null(target.blits.Single().Value);
         fx.EffectMaterial = new Material(new Shader("Custom"));
         Frames(1);
-        Assert.Equal(fx.EffectMaterial, target.blits.Single().Value);
+        Assert.Equal(fx.EffectMaterial, target.blits.Last().Value);
     }
 
     [Fact]

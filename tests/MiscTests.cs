@@ -47,6 +47,10 @@ public class MiscTests : WorldTest
         Assert.Equal("12", phone.dialString);
         Press(phone.OpenContacts);
         Assert.True(phone.onDial && !phone.onContacts && !phone.contactsMenu.gameObject.activeSelf);
+        Press(phone.OpenHome);
+        Press(phone.OpenContacts);
+        Assert.True(phone.onContacts && phone.contactsMenu.gameObject.activeSelf && phone.dialString == "12");
+        Press(phone.OpenDial);
 
         Press(phone.Call);
         Assert.Equal(("12", "Calling..", ""), (phone.headerCall.text, phone.callNames.text, phone.headerDial.text));
@@ -235,13 +239,16 @@ public class MiscTests : WorldTest
         var parent = Make("Parent");
         var target = Make("Target");
         var g = Make("Follower", parent.transform);
-        Add<SmoothFollowObject>(g, f => { f.target = target.transform; f.damp = 3; });
+        var follow = Add<SmoothFollowObject>(g, f => { f.target = target.transform; f.damp = 3; });
         Start(parent, target);
         Frames(1);
         Assert.Null(g.transform.parent);
         target.transform.position = new Vector3(10, 0, 0);
         Seconds(1);
         Assert.InRange(g.transform.position.x, 8, 10);
+        follow.target = null;
+        Frames(2);
+        Assert.Empty(World.Errors);
     }
 
     [Fact]

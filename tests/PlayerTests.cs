@@ -125,15 +125,15 @@ public class PlayerTests : WorldTest
         s.Player.AddComponent<RagdollScript>();
         Frames(1);
         Assert.True(bone.isKinematic);
-        s.Control.controlable = false;
-        s.Control.loseControl = true;
+        Assert.True(s.Player.GetComponent<CharacterController>().enabled);
+        Assert.True(s.Control.controlable && !s.Control.loseControl);
 
         World.Hold("Space");
         Frames(1);
         Assert.False(bone.isKinematic);
         Assert.False(s.Player.GetComponent<Animator>().enabled);
-        Assert.True(s.Player.GetComponent<CharacterController>().enabled);
-        Assert.True(s.Control.controlable && !s.Control.loseControl);
+        Assert.False(s.Player.GetComponent<CharacterController>().enabled);
+        Assert.True(!s.Control.controlable && s.Control.loseControl);
     }
 
     [Fact]

@@ -254,6 +254,20 @@ public class WeaponTests : WorldTest
         Seconds(1);
         Assert.True(GunControl.canShoot && !GunControl.isReloading);
         Assert.Equal(0, gun.aimCursor.color.a);
+
+        // Switched off mid reload and mid pull-out: both can start again once it is back.
+        gun.pistol.parent = gun.pistolBag;
+        gun.CheckTool();
+        World.Hold("R");
+        Frames(1);
+        World.ReleaseAll();
+        gun.gameObject.SetActive(false);
+        Frames(1);
+        gun.gameObject.SetActive(true);
+        Assert.True(GunControl.canShoot && !GunControl.isReloading);
+        gun.CheckTool();
+        Seconds(0.6f);
+        Assert.Equal(hand, gun.pistol.parent);
     }
 
     [Fact]

@@ -237,6 +237,11 @@ namespace UnityEngine
             if (d > 180) d -= 360;
             return a + d * Clamp01(t);
         }
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = Repeat(target - current, 360);
+            return d > 180 ? d - 360 : d;
+        }
         public static float MoveTowards(float current, float target, float maxDelta) =>
             Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
     }
