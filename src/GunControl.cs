@@ -311,12 +311,12 @@ public class GunControl : MonoBehaviour {
 
         Vector3 spos = shellPos.position;
         //Spawns the bullet shell right next to the player as a gun is firing
-        Rigidbody clone = Instantiate(shell, spos, Quaternion.identity) as Rigidbody;
+        Rigidbody clone = Instantiate(shell, spos, Quaternion.identity);
         clone.transform.parent = shellPos;
         clone.transform.localPosition = new Vector3(0, 0, 0);
         // The int overload of Random.Range excludes its max. For example, x is from -5 to -2 and y
         // is from 2 to 4, in this object's local space.
-        clone.velocity = transform.TransformDirection(Random.Range((int)-2, 2) - 3, Random.Range((int)-1, 2) + 3, -Random.Range((int)-2, 2) + 1);
+        clone.velocity = transform.TransformDirection(Random.Range(-2, 2) - 3, Random.Range(-1, 2) + 3, -Random.Range(-2, 2) + 1);
         // Integer Random.Range(0, 2) gives only 0 or 1, so a shot is either dead centre or offset
         // by one unit.
         float val = Random.Range(0, 2);
@@ -359,14 +359,14 @@ public class GunControl : MonoBehaviour {
                 // Offsetting 0.01 along the normal keeps the particle effect from clipping into
                 // the surface.
                 Instantiate(impactWall, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(rotVector, hit.normal));
-                GameObject go1 = Instantiate(bulletHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal)) as GameObject;
+                GameObject go1 = Instantiate(bulletHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
                 // Parenting the hole to the hit object makes it move with that object.
                 go1.transform.parent = hit.transform;
             }
             if (hit.transform.tag == "Metal") {
                 Vector3 rotVector = new Vector3(Random.Range(0, 360), Random.Range(0, 360), Random.Range(0, 360));
                 Instantiate(impactMetal, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(rotVector, hit.normal));
-                GameObject go1 = Instantiate(bulletHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal)) as GameObject;
+                GameObject go1 = Instantiate(bulletHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
                 go1.transform.parent = hit.transform;
             }
 
@@ -376,7 +376,7 @@ public class GunControl : MonoBehaviour {
                 Vector3 rotVector = new Vector3(Random.Range(0, 360), Random.Range(0, 360), Random.Range(0, 360));
                 // blood impact on the character + blood hole
                 Instantiate(impactblood, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(rotVector, hit.normal));
-                GameObject go1 = Instantiate(bloodHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal)) as GameObject;
+                GameObject go1 = Instantiate(bloodHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
                 go1.transform.parent = hit.transform;
                 // BulletForce reads lastHit after a short wait, and lastHit is assigned on the
                 // next line, before the coroutine resumes.
@@ -392,7 +392,7 @@ public class GunControl : MonoBehaviour {
             if (hit.transform.tag == "Untagged") {
                 Vector3 rotVector = new Vector3(Random.Range(0, 360), Random.Range(0, 360), Random.Range(0, 360));
                 Instantiate(impactWall, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(rotVector, hit.normal));
-                GameObject go1 = Instantiate(bulletHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal)) as GameObject;
+                GameObject go1 = Instantiate(bulletHole, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
                 go1.transform.parent = hit.transform;
             }
         }

@@ -422,7 +422,7 @@ public class PlayerGun : MonoBehaviour
         gunSound.pitch = Random.Range(0.8f, 0.9f) * (Time.timeScale + 0.2f);
 
 		Vector3 _shellPos = shellPos[weapon].position;
-		GameObject shell = Instantiate (bulletShell, _shellPos, Quaternion.identity) as GameObject;
+		GameObject shell = Instantiate (bulletShell, _shellPos, Quaternion.identity);
 		Destroy (shell, Random.Range (5, 25));
 		shell.transform.rotation = Quaternion.LookRotation (transform.forward);
 		// The integer Random.Range excludes its upper bound, so the sideways speed is 1 to 4,
@@ -471,14 +471,14 @@ public class PlayerGun : MonoBehaviour
 						hit.collider.GetComponent<GlassGlobal>().BreakGlass();
 					}
 						
-					GameObject glassImp = Instantiate (glassImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation (hit.normal)) as GameObject;
+					GameObject glassImp = Instantiate (glassImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation (hit.normal));
 					Destroy (glassImp, 5);
 				}
 
 				if (hit.collider.name.Contains ("Light"))
 				{
 					hit.collider.gameObject.SetActive (false);
-					GameObject glassImp = Instantiate (glassImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation (hit.normal)) as GameObject;
+					GameObject glassImp = Instantiate (glassImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation (hit.normal));
 					Destroy (glassImp, 5);
 				}
 
@@ -492,12 +492,12 @@ public class PlayerGun : MonoBehaviour
 					}
                     if(carData.health < 90 && carData.health > 80 && carData.glass)
                     {
-                        GameObject glassImp = Instantiate(glassImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation(hit.normal)) as GameObject;
+                        GameObject glassImp = Instantiate(glassImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation(hit.normal));
                         Destroy(glassImp, 5);
                     }
-					GameObject bullHole1 = Instantiate (bulletHole, hit.point, Quaternion.FromToRotation (Vector3.up, hit.normal)) as GameObject;
+					GameObject bullHole1 = Instantiate (bulletHole, hit.point, Quaternion.FromToRotation (Vector3.up, hit.normal));
 					bullHole1.transform.parent = hit.transform;
-					GameObject sparkImp = Instantiate (sparkImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation (hit.normal)) as GameObject;
+					GameObject sparkImp = Instantiate (sparkImpact, hit.point + 0.01f * hit.normal, Quaternion.LookRotation (hit.normal));
 					Destroy (sparkImp, 5);
 				}
 					
@@ -521,25 +521,25 @@ public class PlayerGun : MonoBehaviour
 				if(hit.transform.tag == "Ragdoll")
 				{
 					Vector3 angleCalc = new Vector3(Random.Range(0,360), Random.Range(0,360), Random.Range(0,360));
-					GameObject bloodImp = Instantiate (bloodImpact, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(angleCalc,hit.normal)) as GameObject;
+					GameObject bloodImp = Instantiate (bloodImpact, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(angleCalc,hit.normal));
 					Destroy (bloodImp, 2);
-					GameObject bloodHol = Instantiate (bloodHole, hit.point, Quaternion.FromToRotation (Vector3.up, hit.normal)) as GameObject;
+					GameObject bloodHol = Instantiate (bloodHole, hit.point, Quaternion.FromToRotation (Vector3.up, hit.normal));
 					bloodHol.transform.parent = hit.transform;
 				}
 
 				if (hit.transform.tag == "Weapon" || hit.transform.tag == "Vehicle") 
 				{
 					Vector3 angleCalc = new Vector3(Random.Range(0,360), Random.Range(0,360), Random.Range(0,360));
-					GameObject wallImp = Instantiate (wallImpact, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(angleCalc,hit.normal)) as GameObject;
+					GameObject wallImp = Instantiate (wallImpact, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(angleCalc,hit.normal));
 					Destroy (wallImp, 5);
 				}
 
 				if (hit.transform.tag == "Untagged" || hit.transform.tag == "LoseControl") {
 
 					Vector3 angleCalc = new Vector3(Random.Range(0,360), Random.Range(0,360), Random.Range(0,360));
-					GameObject wallImp = Instantiate (wallImpact, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(angleCalc,hit.normal)) as GameObject;
+					GameObject wallImp = Instantiate (wallImpact, hit.point + 0.01f * hit.normal, Quaternion.FromToRotation(angleCalc,hit.normal));
 					Destroy (wallImp, 5);
-					GameObject bullHole = Instantiate (bulletHole, hit.point, Quaternion.FromToRotation (Vector3.up, hit.normal)) as GameObject;
+					GameObject bullHole = Instantiate (bulletHole, hit.point, Quaternion.FromToRotation (Vector3.up, hit.normal));
 					bullHole.transform.parent = hit.transform;
 				}
 		    }
