@@ -236,8 +236,8 @@ public class GunControl : MonoBehaviour {
     	yield return new WaitForSeconds(.5f);
     	pistol.parent = pistolHand;
     	pistol.localRotation =  Quaternion.identity;
-    	pistol.localPosition = new Vector3(0,0,0);
-    	pistol.localScale = new Vector3(1,1,1);
+    	pistol.localPosition = Vector3.zero;
+    	pistol.localScale = Vector3.one;
     	// pulledOut stays true for 2 s after the move, which blocks a repeat pull-out during that
     	// time.
     	yield return new WaitForSeconds(2);
@@ -252,8 +252,8 @@ public class GunControl : MonoBehaviour {
     	yield return new WaitForSeconds(.5f);
     	pistol.parent = pistolBag;
     	pistol.localRotation =  Quaternion.identity;
-    	pistol.localPosition = new Vector3(0,0,0);
-    	pistol.localScale = new Vector3(1,1,1);
+    	pistol.localPosition = Vector3.zero;
+    	pistol.localScale = Vector3.one;
     	yield return new WaitForSeconds(2);
     	// puttedBack goes false again 2 s later, so a later CheckTool with weapon 0 can start
     	// another PutBack.
@@ -313,7 +313,7 @@ public class GunControl : MonoBehaviour {
         //Spawns the bullet shell right next to the player as a gun is firing
         Rigidbody clone = Instantiate(shell, spos, Quaternion.identity);
         clone.transform.parent = shellPos;
-        clone.transform.localPosition = new Vector3(0, 0, 0);
+        clone.transform.localPosition = Vector3.zero;
         // The int overload of Random.Range excludes its max. For example, x is from -5 to -2 and y
         // is from 2 to 4, in this object's local space.
         clone.velocity = transform.TransformDirection(Random.Range(-2, 2) - 3, Random.Range(-1, 2) + 3, -Random.Range(-2, 2) + 1);

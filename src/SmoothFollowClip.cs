@@ -137,7 +137,7 @@ public class SmoothFollowClip : MonoBehaviour
             // The aim point is 2 units above the target.
             Vector3 targetPos = new Vector3(target.position.x, target.position.y + 2f, target.position.z);                           // The position we are trying to reach
             Quaternion rot = Quaternion.Euler(cameraHeight, rotateAround, cameraPan);
-            Vector3 dirr = new Vector3(1, 1, 1);
+            Vector3 dirr = Vector3.one;
 
             // Rotating (1,1,1) by a fixed 55 degree pitch and the orbit yaw gives the direction
             // the camera is pulled back along.

@@ -138,7 +138,7 @@ public class TrevorCamera : MonoBehaviour
             else
                 speed = Mathf.Lerp(speed, 4, 2 * Time.deltaTime);
 
-            transform.position = Vector3.Lerp(transform.position, playerControl.hips.position + new Vector3(0f, 1f, 0f), Time.deltaTime * speed);
+            transform.position = Vector3.Lerp(transform.position, playerControl.hips.position + Vector3.up, Time.deltaTime * speed);
 
             Vector3 directionDummy = playerControl.hips.position - transform.position;
             Quaternion rotated = Quaternion.LookRotation(directionDummy);
