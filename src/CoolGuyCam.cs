@@ -183,10 +183,6 @@ public class CoolGuyCam : MonoBehaviour
                 Vector3 directionDummy = target.position - transform.position;
                 Quaternion rotated = Quaternion.LookRotation(directionDummy);
 
-                Quaternion rotY = target.rotation;
-
-                rotY.z = 0;
-
                 transform.rotation = Quaternion.Lerp(transform.rotation, rotated, smooth * 3 * Time.deltaTime);
             }
 

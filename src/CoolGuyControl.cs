@@ -262,10 +262,6 @@ public class CoolGuyControl : MonoBehaviour
 
             fuckX = Mathf.Clamp(fuckX, 0f, 5f);
 
-            float MultX = dest;
-
-            MultX = Mathf.Clamp(MultX, 0f, 2f);
-
             // Strafing costs up to 5 units of speed.
             moveDiraction *= playerSpeed - fuckX;
 
