@@ -231,11 +231,11 @@ public class CoolGuyControl : MonoBehaviour
 
         // Forward blend uses speed / √6, clamped to 0..1, so it reaches full at about 2.45 units
         // per second.
-        float fuckY = Mathf.Abs(Mathf.Lerp(_anim.GetFloat("inputY"), _characterController.velocity.magnitude / Mathf.Sqrt(6), 6 * Time.deltaTime));
+        float forwardBlend = Mathf.Abs(Mathf.Lerp(_anim.GetFloat("inputY"), _characterController.velocity.magnitude / Mathf.Sqrt(6), 6 * Time.deltaTime));
 
-        fuckY = Mathf.Clamp(fuckY, 0f, 1f);
+        forwardBlend = Mathf.Clamp(forwardBlend, 0f, 1f);
 
-        _anim.SetFloat("inputY", fuckY + mult);
+        _anim.SetFloat("inputY", forwardBlend + mult);
 
         // Moves with last frame's direction; the new one is computed below.
         _characterController.Move(moveDiraction * Time.deltaTime);
@@ -258,12 +258,12 @@ public class CoolGuyControl : MonoBehaviour
             if (moveDiraction != Vector3.zero)
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(moveDiraction), 100 * Time.deltaTime);
 
-            float fuckX = (Mathf.Abs(_anim.GetFloat("inputX")) * 2);
+            float strafeCost = (Mathf.Abs(_anim.GetFloat("inputX")) * 2);
 
-            fuckX = Mathf.Clamp(fuckX, 0f, 5f);
+            strafeCost = Mathf.Clamp(strafeCost, 0f, 5f);
 
             // Strafing costs up to 5 units of speed.
-            moveDiraction *= playerSpeed - fuckX;
+            moveDiraction *= playerSpeed - strafeCost;
 
             jumpWeight -= 3 * Time.deltaTime;
 

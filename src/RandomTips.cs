@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class RandomTips : MonoBehaviour {
     public Text text;
     public string[] tipStrings;
-    int random;
+    int colorIndex;
     string targetString =string.Empty;
 
 	// Use this for initialization
@@ -58,15 +58,15 @@ public class RandomTips : MonoBehaviour {
    public void ChangeColor()
     {
         Color color = text.color;
-        if (random ==0)
+        if (colorIndex ==0)
         {
             color = Color.black;
-            random = 1;
+            colorIndex = 1;
         }
         else
         {
             color = Color.white;
-            random = 0;
+            colorIndex = 0;
         }
         color.a = text.color.a;
         text.color = color;
