@@ -447,8 +447,8 @@ public class TrevorFullRagdoll : MonoBehaviour {
 			
 			if (ragdollSpeed < 0.05f) {			// In a relaxed position
 			
-					// The getUp flag stops GetUp from restarting every frame until control returns
-					// and line 540 clears it.
+					// The getUp flag stops GetUp from restarting every frame until loseControl is
+					// cleared and the branch below resets it.
 					if (loseControl && !getUp) {
 						
 						StartCoroutine ("GetUp");
